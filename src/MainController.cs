@@ -140,6 +140,8 @@ public class MainController : MonoBehaviour
             gameTimer.SetLevelConfig(config.timer, config.bonusChance);
         }
 
+        if (labelLevelName != null) labelLevelName.text = config.name;
+
         // Показываем окно перехода между уровнями
         if (levelPanelUI != null)
         {
