@@ -5,6 +5,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,13 +16,19 @@ public class Player
     private const float FrameSeconds = 1f / 60f;
 
     public const string Usage =
-        "Commands: continue | click COL ROW | wait SECONDS | screen WIDTH HEIGHT\n" +
+        "Commands: continue | click COL ROW | wait SECONDS | screen WIDTH HEIGHT | dropdown A B | digits TEXT | phone TEXT\n" +
         "Grid: S shale, D sandstone, G granite, O oxygen, W water, lowercase cracked (x: granite cracked twice), . empty\n";
 
     public readonly MainController main;
     public readonly GridController grid;
     public readonly GameTimer timer;
     private readonly Camera camera;
+    private readonly TMP_Dropdown dropdownWithoutPlaceholder;
+    private readonly TMP_Dropdown dropdownWithPlaceholder;
+    private readonly Button dropdownButton;
+    private readonly TextMeshProUGUI dropdownText;
+    private readonly TMP_InputValidator digitValidator = new TMP_DigitValidator();
+    private readonly TMP_InputValidator phoneValidator = new TMP_PhoneNumberValidator();
 
     public Player()
     {
@@ -89,6 +96,13 @@ public class Player
         main.panelContinueButton = new GameObject("Continue").AddComponent<Button>();
         main.panelContinueButton.transform.parent = main.levelPanelUI.transform;
 
+        DropdownSample sample = new GameObject("DropdownSample").AddComponent<DropdownSample>();
+        Wire(sample, "text", dropdownText = Label("SelectedValues"));
+        Wire(sample, "dropdownWithoutPlaceholder", dropdownWithoutPlaceholder = new GameObject("Dropdown").AddComponent<TMP_Dropdown>());
+        Wire(sample, "dropdownWithPlaceholder", dropdownWithPlaceholder = new GameObject("DropdownWithPlaceholder").AddComponent<TMP_Dropdown>());
+        dropdownButton = new GameObject("Button").AddComponent<Button>();
+        dropdownButton.onClick.AddListener(sample.OnButtonClick);
+
         Engine.RunFrame(FrameSeconds);
     }
 
@@ -133,6 +147,15 @@ public class Player
                 Screen.height = numbers[1];
                 Engine.RunFrame(FrameSeconds);
                 break;
+            case "dropdown" when numbers.Length == 2 && numbers.All(n => n != int.MinValue):
+                dropdownWithoutPlaceholder.value = numbers[0];
+                dropdownWithPlaceholder.value = numbers[1];
+                dropdownButton.onClick.Invoke();
+                return dropdownText.text + "\n";
+            case "digits":
+                return Type(digitValidator, string.Join(" ", words.Skip(1)));
+            case "phone":
+                return Type(phoneValidator, string.Join(" ", words.Skip(1)));
             default:
                 return Usage;
         }
@@ -170,6 +193,21 @@ public class Player
         }
         return screen.ToString();
     }
+
+    /// <summary>
+    /// Types the text into an empty field one character at a time, as the input field hands each to its validator.
+    /// </summary>
+    private static string Type(TMP_InputValidator validator, string typed)
+    {
+        string text = "";
+        int caret = 0;
+        foreach (char ch in typed) validator.Validate(ref text, ref caret, ch);
+        return $"Field: \"{text}\" | caret {caret}\n";
+    }
+
+    // Sets a serialized private field, as loading the scene would.
+    private static void Wire(object component, string field, object value) =>
+        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
 
     private static string Flat(TextMeshProUGUI label) => label.text.Replace('\n', ' ');
 
