@@ -167,7 +167,6 @@ namespace UnityEngine
         {
             foreach (Coroutine coroutine in coroutines.ToList())
             {
-                if (destroyed) return;
                 if (coroutine.resumeFrame > Engine.frameCount || Time.time < coroutine.resumeTime) continue;
                 if (!Step(coroutine)) coroutines.Remove(coroutine);
             }

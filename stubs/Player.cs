@@ -52,6 +52,7 @@ public class Player
         main.texTomUp = new Sprite("tom up");
         main.texTomSwing = new Sprite("tom swing");
 
+        // The rock-block prefab: an object of the live scene here, outside the grid and never drawn in it.
         GameObject prefab = new GameObject("RockBlock");
         prefab.AddComponent<SpriteRenderer>();
         prefab.AddComponent<RockBlock>();
