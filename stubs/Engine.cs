@@ -222,12 +222,12 @@ namespace UnityEngine
             Time.Advance(seconds);
             List<MonoBehaviour> live = Live().ToList();
             foreach (MonoBehaviour b in live) b.Wake();
-            foreach (MonoBehaviour b in live.Where(b => !b.started && !b.destroyed))
+            foreach (MonoBehaviour b in live.Where(b => !b.started))
             {
                 b.started = true;
                 b.Call("Start");
             }
-            foreach (MonoBehaviour b in live.Where(b => b.started && !b.destroyed && b.gameObject.activeInHierarchy)) b.Call("Update");
+            foreach (MonoBehaviour b in live.Where(b => b.gameObject.activeInHierarchy)) b.Call("Update");
             foreach (MonoBehaviour b in Live().ToList()) b.ResumeCoroutines();
             foreach (Object obj in pendingDestroy.ToList()) Remove(obj);
             pendingDestroy.Clear();
