@@ -71,9 +71,8 @@ public class GameTimer : MonoBehaviour
         if (main.currentCharacter == "tom")
         {
             main.tomO2 -= 15f;
-            // Tom is handed off only when both air and water are near zero; 0.01 absorbs float
-            // drift. Harry's check below uses "or" instead.
-            if (main.tomO2 <= 0.01f && main.tomWater <= 0.01f)
+            // Tom is handed off once his air is near zero; 0.01 absorbs float drift.
+            if (main.tomO2 <= 0.01f)
             {
                 main.SwitchToHarry();
             }
@@ -228,8 +227,8 @@ public class GameTimer : MonoBehaviour
 
     private void CheckGameOver()
     {
-        // Harry's resources are checked here, then Tom's, before the game is frozen via timeScale.
-        if (main.harryO2 <= 0.01f && main.harryWater <= 0.01f)
+        // Harry's air is checked here, then Tom's resources, before the game is frozen via timeScale.
+        if (main.harryO2 <= 0.01f)
         {
             if (main.tomO2 <= 0.01f || main.tomWater <= 0.01f)
             {

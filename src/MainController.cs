@@ -161,7 +161,7 @@ public class MainController : MonoBehaviour
         {
             // Decays toward zero at a rate of shakeFade per second. At 60 fps each frame keeps
             // about 92% (1 - 5/60), so 0.14 falls under 0.01 in roughly half a second.
-            shakeIntensity = Mathf.Lerp(shakeIntensity, 0f, shakeFade * Time.deltaTime);
+            shakeIntensity = Mathf.Lerp(shakeIntensity, 0f, shakeFade * Time.unscaledDeltaTime);
             float offsetX = Random.Range(-shakeIntensity, shakeIntensity);
             float offsetY = Random.Range(-shakeIntensity, shakeIntensity);
             if (mainCamera != null)

@@ -131,7 +131,6 @@ public class GameTests
         Assert.Equal("hard", Type(player, 2, 0));
         Assert.Equal(15f, player.main.tomWater);
 
-        player.main.tomWater = 0f;
         player.main.tomO2 = 15f;
         player.Run("wait 8.1");
         Assert.Equal("harry", player.main.currentCharacter);
@@ -166,7 +165,7 @@ public class GameTests
     [Theory]
     [InlineData(0f, 0f, 0f, true)]
     [InlineData(0f, 30f, 30f, false)]
-    [InlineData(100f, 0f, 0f, false)]
+    [InlineData(100f, 0f, 0f, true)]
     public void GameOver_FreezesWhenHarryIsSpentAndTomCannotHelp(float harryWater, float tomO2, float tomWater, bool frozen)
     {
         Player player = StartLevel();
@@ -191,6 +190,7 @@ public class GameTests
 
         Assert.NotEqual(rest, Camera.main.transform.position);
         Assert.Contains("Bars: Harry air 100 water 95 | Tom air 0 water 0", player.Describe());
+        Time.timeScale = 0f;
         player.Run("wait 3");
         Assert.Equal(rest, Camera.main.transform.position);
     }
