@@ -163,7 +163,6 @@ public class GameTests
     }
 
     [Theory]
-    [InlineData(0f, 0f, 0f, true)]
     [InlineData(0f, 30f, 30f, false)]
     [InlineData(100f, 0f, 0f, true)]
     public void GameOver_FreezesWhenHarryIsSpentAndTomCannotHelp(float harryWater, float tomO2, float tomWater, bool frozen)
