@@ -30,7 +30,7 @@ public class MainController : MonoBehaviour
 
     [Header("Текстуры Гарри и Тома")]
     public Sprite texHarryIdle;
-    public Sprite termHarrySwing;
+    public Sprite texHarrySwing;
     public Sprite texTomLie;
     public Sprite texTomStirred;
     public Sprite texTomUp;
@@ -246,9 +246,9 @@ public class MainController : MonoBehaviour
 
         if (currentCharacter == "harry")
         {
-            if (harryRender != null && termHarrySwing != null)
+            if (harryRender != null && texHarrySwing != null)
             {
-                harryRender.sprite = termHarrySwing;
+                harryRender.sprite = texHarrySwing;
             }
             StartCoroutine(ResetHarryAnimation());
 

@@ -47,7 +47,7 @@ public class Player
         main.sfxRock = Sound("Rock");
         main.harryRender = Hero("Harry", main.texHarryIdle = new Sprite("harry idle"));
         main.tomRender = Hero("Tom", main.texTomLie = new Sprite("tom lying"));
-        main.termHarrySwing = new Sprite("harry swing");
+        main.texHarrySwing = new Sprite("harry swing");
         main.texTomStirred = new Sprite("tom stirred");
         main.texTomUp = new Sprite("tom up");
         main.texTomSwing = new Sprite("tom swing");
