@@ -90,8 +90,8 @@ public class GameTimer : MonoBehaviour
         print($"Тик таймера! Воздух Гарри: {main.harryO2}, Воздух Тома: {main.tomO2}");
 
         // --- ГРАВИТАЦИЯ БЛОКОВ (СДВИГ ВНИЗ) ---
-        int width = 6;
-        int height = 16;
+        int width = GridController.WIDTH;
+        int height = GridController.HEIGHT;
         int[] spawnCounts = new int[width];
 
         for (int x = 0; x < width; x++)
@@ -169,7 +169,7 @@ public class GameTimer : MonoBehaviour
         // The one-second delay lets the screen shake play before the new rocks appear.
         yield return new WaitForSeconds(1.0f);
 
-        int width = 6;
+        int width = GridController.WIDTH;
         for (int x = 0; x < width; x++)
         {
             int count = spawnCounts[x];
@@ -180,7 +180,7 @@ public class GameTimer : MonoBehaviour
                 int firstFreeY = -1;
                 // Each new block takes the first empty row counting from the top. A full column
                 // gets nothing, and its remaining count is skipped.
-                for (int yy = 0; yy < 16; yy++)
+                for (int yy = 0; yy < GridController.HEIGHT; yy++)
                 {
                     if (main.gridController.GetBlock(x, yy) == null)
                     {
