@@ -34,7 +34,7 @@ public class AspectRatioEnforcer : MonoBehaviour
         lastWidth = Screen.width;
         lastHeight = Screen.height;
 
-        float windowAspect = (float)Screen.width / (float)Screen.height;
+        float windowAspect = (float)Screen.width / Screen.height;
         float scaleHeight = windowAspect / TargetAspect;
 
         Rect rect = targetCamera.rect;
@@ -52,11 +52,10 @@ public class AspectRatioEnforcer : MonoBehaviour
         else
         {
             // Экран ВЫТЯНУТЫЙ (экстремально узкий телефон): рисуем полоски сверху и снизу
-            float scaleWidth = 1.0f / scaleHeight;
             rect.width = 1.0f;
-            // Equals scaleHeight. At 1080x2400 the aspect is 0.45 and 0.45/0.5625 = 0.8, so the
-            // viewport is 0.8 tall with 0.1 bars above and below.
-            rect.height = 1.0f / scaleWidth;
+            // At 1080x2400 the aspect is 0.45 and 0.45/0.5625 = 0.8, so the viewport is 0.8 tall
+            // with 0.1 bars above and below.
+            rect.height = scaleHeight;
             rect.x = 0;
             rect.y = (1.0f - rect.height) / 2.0f;
         }

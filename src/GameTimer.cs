@@ -191,9 +191,8 @@ public class GameTimer : MonoBehaviour
 
                 if (firstFreeY != -1)
                 {
-                    string spawnType = "soft";
                     string[] varieties = { "soft", "medium", "hard" };
-                    spawnType = varieties[Random.Range(0, varieties.Length)];
+                    string spawnType = varieties[Random.Range(0, varieties.Length)];
 
                     // Bonus chance applies per spawned block. The bonus counter lives on
                     // GridController, so water and air alternate across ticks.

@@ -34,7 +34,7 @@ public class RockBlock : MonoBehaviour
     {
         // Durability is set on the first hit, not at spawn, so harry's first hit on a hard rock
         // leaves 2.
-        this.InitDurability(activeChar);
+        InitDurability(activeChar);
         durability--;
         if (durability <= 0)
         {
