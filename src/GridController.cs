@@ -212,9 +212,9 @@ public class GridController : MonoBehaviour
     {
         if (!IsValidCell(x, y) || grid[x, y] == null) return false;
 
-        for (int emptyDepth = y + 1; emptyDepth < HEIGHT; emptyDepth++)
+        for (int rowBelow = y + 1; rowBelow < HEIGHT; rowBelow++)
         {
-            if (grid[x, emptyDepth] != null) return false;
+            if (grid[x, rowBelow] != null) return false;
         }
         return true;
     }
