@@ -200,8 +200,6 @@ namespace UnityEngine
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static int frameCount;
 
-        public static IEnumerable<GameObject> Objects => objects;
-
         public static void Reset()
         {
             objects.Clear();

@@ -179,7 +179,7 @@ public class Player
         Rect view = camera.rect;
         screen.AppendLine($"Screen: {Screen.width}x{Screen.height} | camera rect x {view.x:0.000} y {view.y:0.000} " +
             $"w {view.width:0.000} h {view.height:0.000} | camera at {camera.transform.position}");
-        int effects = Engine.Objects.Count(o => o.name == "ExplosionFX");
+        int effects = Engine.objects.Count(o => o.name == "ExplosionFX");
         screen.AppendLine($"Time scale: {Time.timeScale} | break effects: {effects}");
         screen.AppendLine("   012345");
         for (int row = 0; row < GridController.HEIGHT; row++)
